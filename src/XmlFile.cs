@@ -57,7 +57,6 @@ namespace XnaValidate
                 rxml = new XmlTextReader(_sFile);
 
                 r = new XmlValidatingReader(rxml);
-                r.XmlResolver = null;
 
                 r.Schemas.Add(_schemaColl);
 

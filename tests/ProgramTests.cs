@@ -2,6 +2,7 @@ namespace XnaValidate.Tests
 {
     using System;
     using System.IO;
+    using System.Xml;
     using Xunit;
 
     /// <summary>
@@ -13,9 +14,9 @@ namespace XnaValidate.Tests
 
         public ProgramTests()
         {
-            string sBin = Path.GetDirectoryName(typeof(Program).Assembly.Location);
-            Environment.SetEnvironmentVariable("LocalRoot",
-                Path.GetFullPath(Path.Combine(sBin, "..", "..", "..", "..")));
+            // The repo root, four folders above tests/bin/Debug/net48, serves as LocalRoot
+            Environment.SetEnvironmentVariable("LocalRoot", Path.GetFullPath(
+                Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..")));
 
             _sDir = Path.Combine(Path.GetTempPath(), "xnavalidate" + Guid.NewGuid().ToString("n"));
             Directory.CreateDirectory(_sDir);
@@ -43,6 +44,30 @@ namespace XnaValidate.Tests
                 Console.SetOut(console);
                 sOut = writer.ToString();
             }
+        }
+
+        /// <summary>
+        /// Write an XML file under the test folder; returns its path.
+        /// </summary>
+        private string Write(string sName, string sXml)
+        {
+            string sFile = Path.Combine(_sDir, sName);
+            Directory.CreateDirectory(Path.GetDirectoryName(sFile));
+            File.WriteAllText(sFile, sXml);
+            return sFile;
+        }
+
+        /// <summary>
+        /// Read a log that the program's writer still holds open.
+        /// </summary>
+        private static XmlDocument Log(string sLog)
+        {
+            XmlDocument doc = new XmlDocument();
+            using (FileStream fs = new FileStream(sLog, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            {
+                doc.Load(fs);
+            }
+            return doc;
         }
 
         [Fact]
@@ -74,6 +99,61 @@ namespace XnaValidate.Tests
             Assert.Contains("USAGE:", sOut);
             Assert.Equal(1, Run(out sOut, sFile, sLog, "-r"));
             Assert.Contains("ERROR: You can't recurse " + sFile + ".", sOut);
+        }
+    
+
+        [Fact]
+        public void OneFilePassesOrFailsTheSchema()
+        {
+            string sOut;
+            string sLog = Path.Combine(_sDir, "pass.log");
+
+            Assert.Equal(0, Run(out sOut, Write("good.xml", "<xanx><item name='a' /></xanx>"), sLog));
+            XmlElement summary = (XmlElement)Log(sLog).SelectSingleNode("/validationlog/summary");
+            Assert.Equal("1", summary.GetAttribute("pass"));
+            Assert.Equal("0", summary.GetAttribute("failed"));
+
+            string sBad = Write("bad.xml", "<xanx foo='1'><item /><other /></xanx>");
+            sLog = Path.Combine(_sDir, "fail.log");
+            Assert.Equal(1, Run(out sOut, sBad, sLog));
+            XmlNodeList errors = Log(sLog).SelectNodes("/validationlog/error");
+            Assert.Single(errors);
+            Assert.Equal("xsd", ((XmlElement)errors[0]).GetAttribute("type"));
+            Assert.Equal(sBad, ((XmlElement)errors[0]).GetAttribute("file"));
+            Assert.Equal(3, errors[0].SelectNodes("desc").Count);
+        }
+
+        [Fact]
+        public void MalformedFileIsAnXmlException()
+        {
+            string sOut;
+            string sLog = Path.Combine(_sDir, "log.xml");
+
+            Assert.Equal(1, Run(out sOut, Write("broken.xml", "<xanx><item name='a'></xanx>"), sLog));
+            XmlElement error = (XmlElement)Log(sLog).SelectSingleNode("/validationlog/error");
+            Assert.Equal("XmlException", error.GetAttribute("type"));
+        }
+
+        [Fact]
+        public void FolderCountsItsXmlFilesAndSubFoldersWithRecurse()
+        {
+            string sOut;
+            string sSrc = Path.Combine(_sDir, "src");
+            Write("src/good.xml", "<xanx />");
+            Write("src/bad.xml", "<other />");
+            Write("src/skipped.txt", "<other />");
+            Write("src/sub/bad.xml", "<other />");
+            Write("src/sub/good.xml", "<xanx />");
+
+            Assert.Equal(1, Run(out sOut, sSrc, Path.Combine(_sDir, "flat.log")));
+            XmlElement summary = (XmlElement)Log(Path.Combine(_sDir, "flat.log")).SelectSingleNode("//summary");
+            Assert.Equal("1", summary.GetAttribute("pass"));
+            Assert.Equal("1", summary.GetAttribute("failed"));
+
+            Assert.Equal(2, Run(out sOut, sSrc, Path.Combine(_sDir, "deep.log"), "-r"));
+            summary = (XmlElement)Log(Path.Combine(_sDir, "deep.log")).SelectSingleNode("//summary");
+            Assert.Equal("2", summary.GetAttribute("pass"));
+            Assert.Equal("2", summary.GetAttribute("failed"));
         }
     }
 }
