@@ -70,6 +70,16 @@ namespace XnaValidate.Tests
             return doc;
         }
 
+        /// <summary>
+        /// Check the pass and failed counts in the log's summary.
+        /// </summary>
+        private static void AssertSummary(string sLog, string sPass, string sFailed)
+        {
+            XmlElement summary = (XmlElement)Log(sLog).SelectSingleNode("/validationlog/summary");
+            Assert.Equal(sPass, summary.GetAttribute("pass"));
+            Assert.Equal(sFailed, summary.GetAttribute("failed"));
+        }
+
         [Fact]
         public void UsageForWrongArgumentCountOrQuestionMark()
         {
@@ -100,7 +110,6 @@ namespace XnaValidate.Tests
             Assert.Equal(1, Run(out sOut, sFile, sLog, "-r"));
             Assert.Contains("ERROR: You can't recurse " + sFile + ".", sOut);
         }
-    
 
         [Fact]
         public void OneFilePassesOrFailsTheSchema()
@@ -109,9 +118,7 @@ namespace XnaValidate.Tests
             string sLog = Path.Combine(_sDir, "pass.log");
 
             Assert.Equal(0, Run(out sOut, Write("good.xml", "<xanx><item name='a' /></xanx>"), sLog));
-            XmlElement summary = (XmlElement)Log(sLog).SelectSingleNode("/validationlog/summary");
-            Assert.Equal("1", summary.GetAttribute("pass"));
-            Assert.Equal("0", summary.GetAttribute("failed"));
+            AssertSummary(sLog, "1", "0");
 
             string sBad = Write("bad.xml", "<xanx foo='1'><item /><other /></xanx>");
             sLog = Path.Combine(_sDir, "fail.log");
@@ -146,14 +153,10 @@ namespace XnaValidate.Tests
             Write("src/sub/good.xml", "<xanx />");
 
             Assert.Equal(1, Run(out sOut, sSrc, Path.Combine(_sDir, "flat.log")));
-            XmlElement summary = (XmlElement)Log(Path.Combine(_sDir, "flat.log")).SelectSingleNode("//summary");
-            Assert.Equal("1", summary.GetAttribute("pass"));
-            Assert.Equal("1", summary.GetAttribute("failed"));
+            AssertSummary(Path.Combine(_sDir, "flat.log"), "1", "1");
 
             Assert.Equal(2, Run(out sOut, sSrc, Path.Combine(_sDir, "deep.log"), "-r"));
-            summary = (XmlElement)Log(Path.Combine(_sDir, "deep.log")).SelectSingleNode("//summary");
-            Assert.Equal("2", summary.GetAttribute("pass"));
-            Assert.Equal("2", summary.GetAttribute("failed"));
+            AssertSummary(Path.Combine(_sDir, "deep.log"), "2", "2");
         }
     }
 }
