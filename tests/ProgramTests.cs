@@ -99,8 +99,7 @@ namespace XnaValidate.Tests
         {
             string sOut;
             string sLog = Path.Combine(_sDir, "log.xml");
-            string sFile = Path.Combine(_sDir, "one.xml");
-            File.WriteAllText(sFile, "<xanx />");
+            string sFile = Write("one.xml", "<xanx />");
 
             Assert.Equal(1, Run(out sOut, Path.Combine(_sDir, "missing"), sLog));
             Assert.Contains("doesn't exist.", sOut);
