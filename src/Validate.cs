@@ -76,7 +76,21 @@ namespace XnaValidate
 
             // Force the base schema definition file
             _schemaColl = new XmlSchemaCollection();
-            _schemaColl.Add(null, new XmlTextReader(sXSD));
+            XmlTextReader rXSD = new XmlTextReader(sXSD);
+            try
+            {
+                _schemaColl.Add(null, rXSD);
+            }
+            catch (Exception)
+            {
+                // Without the schema nothing is validated: release the log
+                _writerLog.Close();
+                throw;
+            }
+            finally
+            {
+                rXSD.Close();
+            }
         }
 
         /// <summary>
@@ -145,7 +159,7 @@ namespace XnaValidate
             _writerLog.WriteEndElement();
             _writerLog.WriteEndDocument();
 
-            _writerLog.Flush();
+            _writerLog.Close();
 
             Utility.WriteLine("Validation complete.");
             Utility.WriteLine("\t" + iPass.ToString()

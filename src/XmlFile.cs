@@ -29,15 +29,25 @@ namespace XnaValidate
 
             _sFile = sFile;
 
-            sr = new StreamReader(sFile);
+            try
+            {
+                sr = new StreamReader(sFile);
 
-            _sDoc = sr.ReadToEnd();
+                _sDoc = sr.ReadToEnd();
+            }
+            catch (Exception)
+            {
+                // Validate() logs the file it can't read as an error
+            }
 
             _writerLog = log;
 
             _schemaColl = schemaColl;
 
-            sr.Close();
+            if (null != sr)
+            {
+                sr.Close();
+            }
             sr = null;
 
             _bValidFile = true;

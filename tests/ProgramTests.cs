@@ -58,15 +58,12 @@ namespace XnaValidate.Tests
         }
 
         /// <summary>
-        /// Read a log that the program's writer still holds open.
+        /// Read the log that the program wrote and closed.
         /// </summary>
         private static XmlDocument Log(string sLog)
         {
             XmlDocument doc = new XmlDocument();
-            using (FileStream fs = new FileStream(sLog, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
-            {
-                doc.Load(fs);
-            }
+            doc.Load(sLog);
             return doc;
         }
 
